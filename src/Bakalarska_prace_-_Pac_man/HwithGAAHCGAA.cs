@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using Priority_Queue;
+using Microsoft.Xna.Framework;
+
+namespace Bakalarska_prace___Pac_man
+{
+    class HwithGAAHCGAA : MAPFSolver
+    {
+        int currentPacmanIndex;
+        public List<List<Point>> oldPaths = new List<List<Point>>();
+        public List<int> oldOrder = new List<int>();
+        bool firstSearch = true;
+
+        private readonly List<ResumableAStarSearch> rRGAAs = new List<ResumableAStarSearch>();
+
+        public HwithGAAHCGAA(Map map) : base(map)
+        {
+            this.heuristic = HeuristicHCA;
+
+            for (int i = 0; i < map.pacmen.Count; i++)
+            {
+                map.pacmen[i].aStar = new GeneralizedAdaptiveSpaceTimeAStar(map, map.pacmen[i], this);
+                oldPaths.Add(new List<Point>());
+                oldOrder.Add(i);
+                rRGAAs.Add(new ResumableAStarSearch(map, map.ghosts[map.pacmen[i].number].position, map.pacmen[i].position, map.pacmen[i]));
+            }
+        }
+
+        public override bool Paths()
+        {
+            int times = 0, tmp;
+            int factorialLimit = map.pacmen.Count > 5 ? map.pacmen.Count * 10 : GlobContent.Factorial(map.pacmen.Count);      
+
+            //výpočet A* + pokud nelze nalezvnout volnou cestu pro Pacmana -> zprava priority
+            while (times < factorialLimit)
+            {
+                reservationTable.Clear();
+                tmp = -1;
+                for (int i = 0; i < map.pacmen.Count; i++)
+                {
+                    currentPacmanIndex = map.pacmen[i].number;
+                    if (!firstSearch)
+                    {
+                        rRGAAs[map.pacmen[i].number].BasicSearchAfterPacManMove();
+                    }
+                    GeneralizedAdaptiveSpaceTimeAStar aStar = (GeneralizedAdaptiveSpaceTimeAStar)map.pacmen[i].aStar;
+                    map.pacmen[i].path = aStar.Path(FreedSTS(i));
+                    
+                    //není možné najít cestu pro Pacmana - totéž co u PP algoritmů při chybějící cestě
+                    if (map.pacmen[i].path == null && tmp == -1)
+                    {
+                        tmp = i;
+                    }
+
+                    if (map.pacmen[i].path != null)
+                    {
+                        for (int j = 0; j < map.searchDepthLimit; j++)
+                        {
+                            reservationTable.Add(new SpaceTimeStateWithPacman(j, map.pacmen[i].path[j], map.pacmen[i].number));
+                        }
+                    }
+                }
+
+                firstSearch = false;
+
+                oldPaths.Clear();
+                for (int i = 0; i < map.pacmen.Count; i++)
+                {
+                    oldPaths.Add(new List<Point>());
+                    if (map.pacmen[i].path == null)
+                        continue;
+                    for (int j = 0; j < map.pacmen[i].path.Count; j++)
+                        oldPaths[i].Add(map.pacmen[i].path[j]);
+                }
+                oldOrder.Clear();
+                for (int i = 0; i < map.pacmen.Count; i++)
+                    oldOrder.Add(map.pacmen[i].number);
+
+
+                //nalezenou cestu pro všechny aktéry
+                if (tmp == -1)
+                {
+                    return true;
+                }
+                
+                MovePacmanToTopPriority(tmp);
+
+                times++;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Uvolneni dulezitych STS z path v predchozi iteraci hledani (alg HCGAA (v ukolu MVP2 prace))  
+        /// </summary>
+        private List<SpaceTimeState> FreedSTS(int pacmanIndex)
+        {
+            List<SpaceTimeState> freedStates = new List<SpaceTimeState>();
+            int indexThisPacman = map.pacmen[pacmanIndex].number;
+            for (int i = 0; i < oldPaths.Count; i++)
+            {
+                if (indexThisPacman == oldOrder[i])
+                    break;
+
+                if (oldPaths[i].Count == 0)
+                    continue;
+
+                for (int j = 0; j < map.searchDepthLimit; j++)
+                {
+                    if (!reservationTable.Contains(new SpaceTimeStateWithPacman(j, oldPaths[i][j], -1)))
+                        freedStates.Add(new SpaceTimeState(j, oldPaths[i][j]));
+                }
+            }
+
+            return freedStates;
+        }
+
+        public int HeuristicHCA(Point toFind, Point goal)
+        {
+            return rRGAAs[currentPacmanIndex].AbstractDist(toFind);
+        }
+    }
+}
