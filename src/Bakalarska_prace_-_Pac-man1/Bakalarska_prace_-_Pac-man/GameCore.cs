@@ -407,6 +407,7 @@ namespace Bakalarska_prace___Pac_man
             for (int j = 0; j < turnsRes.Count; j++)
             {
                 var turnsOutliersRemoved = new List<int>(turnsRes[j]);
+                turnsOutliersRemoved.Sort();
 
                 for (int i = 0; i < quartileRemove; i++)
                 {
@@ -454,6 +455,7 @@ namespace Bakalarska_prace___Pac_man
             for (int j = 0; j < turnsRes.Count; j++)
             {
                 var ghostsLifeLengthOutliersRemoved = new List<int>(ghostsLifeLengthRes[j]);
+                ghostsLifeLengthOutliersRemoved.Sort();
 
                 for (int i = 0; i < quartileRemove; i++)
                 {
@@ -502,6 +504,7 @@ namespace Bakalarska_prace___Pac_man
             for (int j = 0; j < turnsRes.Count; j++)
             {
                 var expandedOutliersRemoved = new List<int>(expandedRes[j]);
+                expandedOutliersRemoved.Sort();
 
                 for (int i = 0; i < quartileRemove; i++)
                 {
@@ -549,6 +552,7 @@ namespace Bakalarska_prace___Pac_man
             for (int j = 0; j < turnsRes.Count; j++)
             {
                 var generatedOutliersRemoved = new List<int>(generatedRes[j]);
+                generatedOutliersRemoved.Sort();
 
                 for (int i = 0; i < quartileRemove; i++)
                 {
@@ -596,6 +600,7 @@ namespace Bakalarska_prace___Pac_man
             for (int j = 0; j < turnsRes.Count; j++)
             {
                 var timeOutliersRemoved = new List<TimeSpan>(timeRes[j]);
+                timeOutliersRemoved.Sort();
 
                 for (int i = 0; i < quartileRemove; i++)
                 {
