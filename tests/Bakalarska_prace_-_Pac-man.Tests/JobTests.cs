@@ -90,7 +90,7 @@ namespace Bakalarska_prace___Pac_man.Tests
 
                     game.Press(Keys.Enter);
                     Assert.True(map.AllGhostsDead());
-                    played[run] = new[] { map.turn, map.ghostLifeLength, map.expanded, map.generated };
+                    played[run] = PlayedGame.Figures;
                 }
                 Assert.Equal(played[0], played[1]);
                 Assert.Equal(3, GameCore.randomSeed);

@@ -47,6 +47,11 @@ namespace Bakalarska_prace___Pac_man.Tests
         public static Map Map => GameCore.map;
 
         /// <summary>
+        /// Turns, cumulative survival of ghosts, fully expanded and generated, as a run of a measurement counts them
+        /// </summary>
+        public static int[] Figures => new[] { Map.turn, Map.ghostLifeLength, Map.expanded, Map.generated };
+
+        /// <summary>
         /// Holds the key down for a frame, then lets it go for another
         /// </summary>
         public void Press(Keys key)

@@ -83,8 +83,7 @@ namespace Bakalarska_prace___Pac_man.Tests
                 using (var game = new PlayedGame(null, "Seed: " + seeds[i]))
                 {
                     game.Press(Keys.Enter);
-                    var map = PlayedGame.Map;
-                    Assert.Equal(runs[i], new[] { map.turn, map.ghostLifeLength, map.expanded, map.generated });
+                    Assert.Equal(runs[i], PlayedGame.Figures);
                 }
             }
         }
