@@ -20,20 +20,20 @@ namespace Bakalarska_prace___Pac_man
 
         public static void Update()
         {
-            mouseLast = mouse;
-            mouse = Mouse.GetState();
             if (mouseLeftDoubleClickTime > 0) 
                 mouseLeftDoubleClickTime--;
 
             if (mouseRightDoubleClickTime > 0)
                 mouseRightDoubleClickTime--;
 
-            if (MouseLeftClick())
+            if (MouseLeftClick())           //the click of the previous update opens the time for a double click
                 mouseLeftDoubleClickTime = mouseLeftDoubleClickTolerance;
 
             if (MouseRightClick())
                 mouseRightDoubleClickTime = mouseRightDoubleClickTolerance;
 
+            mouseLast = mouse;
+            mouse = Mouse.GetState();
         }
 
         public static Vector2 MouseGetPositionVector2()
