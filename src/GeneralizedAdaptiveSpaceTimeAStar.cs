@@ -49,6 +49,7 @@ namespace Bakalarska_prace___Pac_man
             while (openList.Count > 0)     // sorting algorithm
             {
                 SpaceTimeState u = openList.Dequeue();         // takes state with smallest cost (time is also included)
+                if (u.time > map.searchDepthLimit + map.mapSize.X * map.mapSize.Y) continue;    // time check: past the reservations a reachable ghost is reached before this time
                 map.expanded++;
                 int time = u.time;                      // actual timestep
                 if (costGrid.Count == time + 1)                // condition when added new timestep for (d,p tables) 

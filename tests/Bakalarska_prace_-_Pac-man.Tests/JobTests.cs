@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -52,6 +53,29 @@ namespace Bakalarska_prace___Pac_man.Tests
                         Assert.True(map.HeuristicManhattanForToroidMap(pacmen[i], map.pacmen[i].position) <= 1);
                     }
                 }
+            }
+        }
+
+        [Theory]
+        [InlineData(Keys.A)]
+        [InlineData(Keys.S)]
+        public void SpaceFindsNoPathToAGhostInAWallAndCatchesItWhenItStepsOut(Keys algorithm)
+        {
+            // the map check lets a ghost on a wall pass: ghost 0 in the right border, whose only way out is to the left
+            var shipped = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "map.txt"));
+            using (var game = new PlayedGame(shipped.Replace("e 10, 7", "e 11, 7")))
+            {
+                game.Press(algorithm);
+                var map = PlayedGame.Map;
+                var start = map.pacmen.Select(p => p.position).ToList();
+
+                // the first turn of Space plans before the ghost moves, on a thread of its own so that a hang fails
+                var firstTurn = Task.Run(() => map.MovePacmenOnMap(false));
+                Assert.True(firstTurn.Wait(TimeSpan.FromSeconds(20)), "the search for the ghost in the wall does not end");
+                Assert.Equal(start, map.pacmen.Select(p => p.position));
+
+                game.Press(Keys.Enter);
+                Assert.True(map.AllGhostsDead());
             }
         }
 
