@@ -138,6 +138,13 @@ namespace Bakalarska_prace___Pac_man
                     Point pacmanPoint = freePoints[GameCore.random.Next(freePoints.Count)];
                     if (pacmanPoint == ghosts[i].position)
                     {
+                        if (freePoints.Count == 1) //the only free tile left is the one of its own ghost
+                        {
+                            GameCore.errorLogString += "Too many Pac-men for the selected map.\n";
+                            pacmen.Clear();
+                            ghosts.Clear();
+                            return;
+                        }
                         i--;
                         continue;
                     }
@@ -183,6 +190,14 @@ namespace Bakalarska_prace___Pac_man
                     ghosts.Clear();
                     return;
                 }
+            }
+
+            if (pacmen.Count != ghosts.Count)
+            {
+                GameCore.errorLogString += "Number of pac-men (" + pacmen.Count + ") and ghosts (" + ghosts.Count + ") differs.\n";
+                pacmen.Clear();
+                ghosts.Clear();
+                return;
             }
 
             bool noMatch = false;
