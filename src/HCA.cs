@@ -9,7 +9,7 @@ namespace Bakalarska_prace___Pac_man
 {
     class HCA : MAPFSolver
     {
-        int currentPacmanIndex;
+        int currentPacmanNumber;
 
         private readonly List<RRAs> rRAs = new List<RRAs>();
 
@@ -26,24 +26,24 @@ namespace Bakalarska_prace___Pac_man
 
         public override bool Paths()
         {
-            int times = 0, tmp;
+            int times = 0, index;
             int factorialLimit = map.pacmen.Count > 5 ? map.pacmen.Count * 10 : GlobContent.Factorial(map.pacmen.Count);      
 
             //výpočet A* + pokud nelze nalezvnout volnou cestu pro Pacmana -> zprava priority
             while (times < factorialLimit)
             {
                 reservationTable.Clear();
-                tmp = -1;
+                index = -1;
                 for (int i = 0; i < map.pacmen.Count; i++)
                 {
-                    currentPacmanIndex = map.pacmen[i].number;
+                    currentPacmanNumber = map.pacmen[i].number;
                     rRAs[map.pacmen[i].number] = new RRAs(map, map.ghosts[map.pacmen[i].number].position, map.pacmen[i].position);
                     map.pacmen[i].path = map.pacmen[i].aStar.Path(null);
 
                     //není možné najít cestu pro Pacmana - totéž co u PP algoritmů při chybějící cestě
                     if (map.pacmen[i].path == null)
                     {
-                        tmp = i;
+                        index = i;
                         break;
                     }
 
@@ -54,10 +54,10 @@ namespace Bakalarska_prace___Pac_man
                 }
 
                 //nalezenou cestu pro všechny aktéry
-                if (tmp == -1)
+                if (index == -1)
                     return true;
 
-                MovePacmanToTopPriority(tmp);
+                MovePacmanToTopPriority(index);
 
                 times++;
             }
@@ -67,7 +67,7 @@ namespace Bakalarska_prace___Pac_man
 
         public int HeuristicHCA(Point toFind, Point goal)
         {
-            return rRAs[currentPacmanIndex].AbstractDist(toFind);
+            return rRAs[currentPacmanNumber].AbstractDist(toFind);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Bakalarska_prace___Pac_man
 {
     class HCGAA : MAPFSolver
     {
-        int currentPacmanIndex;
+        int currentPacmanNumber;
         public List<List<Point>> oldPaths= new List<List<Point>>();
         public List<int> oldOrder = new List<int>();
 
@@ -30,25 +30,25 @@ namespace Bakalarska_prace___Pac_man
 
         public override bool Paths()
         {
-            int times = 0,tmp;
+            int times = 0,index;
             int factorialLimit = map.pacmen.Count > 5 ? map.pacmen.Count * 10 : GlobContent.Factorial(map.pacmen.Count);      
 
             //výpočet A* + pokud nelze nalezvnout volnou cestu pro Pacmana -> zprava priority
             while (times < factorialLimit)
             {
                 reservationTable.Clear();
-                tmp = -1;
+                index = -1;
                 for (int i = 0; i < map.pacmen.Count; i++)
                 {
-                    currentPacmanIndex = map.pacmen[i].number;
+                    currentPacmanNumber = map.pacmen[i].number;
                     rRAs[map.pacmen[i].number] = new RRAs(map, map.ghosts[map.pacmen[i].number].position, map.pacmen[i].position);
                     GeneralizedAdaptiveSpaceTimeAStar aStar = (GeneralizedAdaptiveSpaceTimeAStar)map.pacmen[i].aStar;
                     map.pacmen[i].path = aStar.Path(FreedSTS(i));
                     
                     //není možné najít cestu pro Pacmana - totéž co u PP algoritmů při chybějící cestě
-                    if (map.pacmen[i].path == null && tmp == -1)
+                    if (map.pacmen[i].path == null && index == -1)
                     {
-                        tmp = i;
+                        index = i;
                     }
 
                     if (map.pacmen[i].path != null)
@@ -75,12 +75,12 @@ namespace Bakalarska_prace___Pac_man
 
 
                 //nalezenou cestu pro všechny aktéry
-                if (tmp == -1)
+                if (index == -1)
                 {
                     return true;
                 }
                 
-                MovePacmanToTopPriority(tmp);
+                MovePacmanToTopPriority(index);
 
                 times++;
             }
@@ -94,10 +94,10 @@ namespace Bakalarska_prace___Pac_man
         private List<SpaceTimeState> FreedSTS(int pacmanIndex)
         {
             List<SpaceTimeState> freedStates = new List<SpaceTimeState>();
-            int indexThisPacman = map.pacmen[pacmanIndex].number;
+            int pacmanNumber = map.pacmen[pacmanIndex].number;
             for (int i = 0; i < oldPaths.Count; i++)
             {
-                if (indexThisPacman == oldOrder[i])
+                if (pacmanNumber == oldOrder[i])
                     break;
 
                 if (oldPaths[i].Count == 0)
@@ -115,7 +115,7 @@ namespace Bakalarska_prace___Pac_man
 
         public int HeuristicHCA(Point toFind, Point goal)
         {
-            return rRAs[currentPacmanIndex].AbstractDist(toFind);
+            return rRAs[currentPacmanNumber].AbstractDist(toFind);
         }
     }
 }

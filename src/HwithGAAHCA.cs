@@ -9,7 +9,7 @@ namespace Bakalarska_prace___Pac_man
 {
     class HwithGAAHCA : MAPFSolver
     {
-        int currentPacmanIndex;
+        int currentPacmanNumber;
         private readonly List<ResumableAStarSearch> rRGAAs = new List<ResumableAStarSearch>();
         bool firstSearch = true;
 
@@ -27,17 +27,17 @@ namespace Bakalarska_prace___Pac_man
         public override bool Paths()
         {
             int times = 0;
-            int tmp;
+            int index;
             int factorialLimit = map.pacmen.Count > 5 ? map.pacmen.Count * 10 : GlobContent.Factorial(map.pacmen.Count);      
 
             //výpočet A* + pokud nelze nalezvnout volnou cestu pro Pacmana -> zprava priority
             while (times < factorialLimit)
             {
                 reservationTable.Clear();
-                tmp = -1;
+                index = -1;
                 for (int i = 0; i < map.pacmen.Count; i++)
                 {
-                    currentPacmanIndex = map.pacmen[i].number;
+                    currentPacmanNumber = map.pacmen[i].number;
                     if (!firstSearch)
                     {
                         rRGAAs[map.pacmen[i].number].BasicSearchAfterPacManMove();
@@ -47,7 +47,7 @@ namespace Bakalarska_prace___Pac_man
                     //není možné najít cestu pro Pacmana - totéž co u PP algoritmů při chybějící cestě
                     if (map.pacmen[i].path == null)
                     {
-                        tmp = i;
+                        index = i;
                         break;
                     }
 
@@ -60,10 +60,10 @@ namespace Bakalarska_prace___Pac_man
                 firstSearch = false;
 
                 //nalezenou cestu pro všechny aktéry
-                if (tmp == -1) 
+                if (index == -1) 
                     return true;
                 
-                MovePacmanToTopPriority(tmp);
+                MovePacmanToTopPriority(index);
 
                 times++;
             }
@@ -73,7 +73,7 @@ namespace Bakalarska_prace___Pac_man
 
         public int HeuristicHCA(Point toFind, Point goal)
         {
-            return rRGAAs[currentPacmanIndex].AbstractDist(toFind);
+            return rRGAAs[currentPacmanNumber].AbstractDist(toFind);
         }
     }
 }
