@@ -49,10 +49,10 @@ namespace Bakalarska_prace___Pac_man
 
         internal static int Factorial(int count)
         {
-            int tmp = 1;
+            int result = 1;
             for (int i = count; i > 0; i--)
-                tmp *= i;
-            return tmp;
+                result *= i;
+            return result;
         }
 
         public enum AlgorithmNames
