@@ -90,9 +90,9 @@ namespace Bakalarska_prace___Pac_man
                 return Int32.MaxValue;
         }
 
-        bool IsClosed(Point isClosed)
+        bool IsClosed(Point state)
         {
-            return (costGrid[isClosed.Y][isClosed.X] != Int32.MaxValue && !openList.Contains(isClosed));
+            return (costGrid[state.Y][state.X] != Int32.MaxValue && !openList.Contains(state));
         }
     }
 }

@@ -66,19 +66,19 @@ namespace Bakalarska_prace___Pac_man
             {
                 Point u = q.Dequeue();
                 map.expanded++;
-                List<Point> ReversedNeighbor = ReversedNeighbors(u);
-                for (int i = 0; i < ReversedNeighbor.Count; i++)
+                List<Point> reversedNeighbors = ReversedNeighbors(u);
+                for (int i = 0; i < reversedNeighbors.Count; i++)
                 {
-                    InitializeState(ReversedNeighbor[i]);
-                    int tentativeD = d[u.Y][u.X] + CostFunction(u, ReversedNeighbor[i]);
-                    if (tentativeD < d[(ReversedNeighbor[i].Y)][(ReversedNeighbor[i].X)])
+                    InitializeState(reversedNeighbors[i]);
+                    int tentativeD = d[u.Y][u.X] + CostFunction(u, reversedNeighbors[i]);
+                    if (tentativeD < d[(reversedNeighbors[i].Y)][(reversedNeighbors[i].X)])
                     {
-                        d[ReversedNeighbor[i].Y][ReversedNeighbor[i].X] = tentativeD;
-                        if (q.Contains(ReversedNeighbor[i]))
-                            q.UpdatePriority(ReversedNeighbor[i], tentativeD + heuristics[ReversedNeighbor[i].Y][ReversedNeighbor[i].X]);
+                        d[reversedNeighbors[i].Y][reversedNeighbors[i].X] = tentativeD;
+                        if (q.Contains(reversedNeighbors[i]))
+                            q.UpdatePriority(reversedNeighbors[i], tentativeD + heuristics[reversedNeighbors[i].Y][reversedNeighbors[i].X]);
                         else
                         {
-                            q.Enqueue(ReversedNeighbor[i], tentativeD + heuristics[ReversedNeighbor[i].Y][ReversedNeighbor[i].X]);
+                            q.Enqueue(reversedNeighbors[i], tentativeD + heuristics[reversedNeighbors[i].Y][reversedNeighbors[i].X]);
                             map.generated++;
                         }
                     }
@@ -141,9 +141,9 @@ namespace Bakalarska_prace___Pac_man
 
         private List<Point> ReversedNeighbors(Point u)
         {
-            List<Point> Neighbors = map.AdjacentSquaresWithoutWalls(u);
-            Neighbors.Reverse();
-            return Neighbors;
+            List<Point> neighbors = map.AdjacentSquaresWithoutWalls(u);
+            neighbors.Reverse();
+            return neighbors;
         }
 
         public int AbstractDist(Point stateToFind)
@@ -156,23 +156,23 @@ namespace Bakalarska_prace___Pac_man
                 return maxVal;
         }
 
-        private bool IsClosed(Point isClosed)
+        private bool IsClosed(Point state)
         {
-            return ((d[isClosed.Y][isClosed.X] != maxVal) && (!q.Contains(isClosed)));
+            return ((d[state.Y][state.X] != maxVal) && (!q.Contains(state)));
         }
 
         private void InitializeState(Point st)
         {
-            int sTidentifier = search[st.Y][st.X];
-            if (sTidentifier != counter && sTidentifier != 0)
+            int searchNumber = search[st.Y][st.X];
+            if (searchNumber != counter && searchNumber != 0)
             {
-                if (d[st.Y][st.X] + heuristics[st.Y][st.X] < pathCost[sTidentifier])
-                    heuristics[st.Y][st.X] = pathCost[sTidentifier] - d[st.Y][st.X];
-                heuristics[st.Y][st.X] = heuristics[st.Y][st.X] - (deltah[counter] - deltah[sTidentifier]);
+                if (d[st.Y][st.X] + heuristics[st.Y][st.X] < pathCost[searchNumber])
+                    heuristics[st.Y][st.X] = pathCost[searchNumber] - d[st.Y][st.X];
+                heuristics[st.Y][st.X] = heuristics[st.Y][st.X] - (deltah[counter] - deltah[searchNumber]);
                 heuristics[st.Y][st.X] = Math.Max(heuristics[st.Y][st.X], map.heuristic(st, goalStatePacman));
                 d[st.Y][st.X] = maxVal;
             }
-            else if (sTidentifier == 0)
+            else if (searchNumber == 0)
             {
                 d[st.Y][st.X] = maxVal;
                 heuristics[st.Y][st.X] = map.heuristic(st, goalStatePacman);
