@@ -290,13 +290,13 @@ namespace Bakalarska_prace___Pac_man
                 var expandedRes = new List<List<int>>();
                 var generatedRes = new List<List<int>>();
                 var timeRes = new List<List<TimeSpan>>();
-                var measurementTerminated = new List<int>();
+                var measurementTerminatedRes = new List<int>();
 
                 foreach (GlobContent.AlgorithmNames algorithmName in Enum.GetValues(typeof(GlobContent.AlgorithmNames)))
                 {
                     if (algorithmName == GlobContent.AlgorithmNames.None) continue;
 
-                    this.measurementTerminated = 0;
+                    measurementTerminated = 0;
                     ExecuteMesurement(algorithmName);
 
                     turnsRes.Add(new List<int>(turns));
@@ -305,10 +305,10 @@ namespace Bakalarska_prace___Pac_man
                     generatedRes.Add(new List<int>(generated));
                     timeRes.Add(new List<TimeSpan>(times));
 
-                    measurementTerminated.Add(this.measurementTerminated);
+                    measurementTerminatedRes.Add(measurementTerminated);
                 }
 
-                WriteStatsToFile(turnsRes, ghostsLifeLengthRes, expandedRes, generatedRes, timeRes, measurementTerminated, GlobContent.AlgorithmNames.None);
+                WriteStatsToFile(turnsRes, ghostsLifeLengthRes, expandedRes, generatedRes, timeRes, measurementTerminatedRes, GlobContent.AlgorithmNames.None);
             }
 
 
