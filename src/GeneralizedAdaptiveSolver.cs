@@ -31,8 +31,7 @@ namespace Bakalarska_prace___Pac_man
                 index = -1;
                 for (int j = 0; j < map.pacmen.Count; j++)          //for each pacman in current order...
                 {
-                    GeneralizedAdaptiveSpaceTimeAStar algorithm = (GeneralizedAdaptiveSpaceTimeAStar)map.pacmen[j].aStar;
-                    map.pacmen[j].path = algorithm.Path(FreedSTS(j)); //finds path if it exists
+                    map.pacmen[j].path = map.pacmen[j].aStar.Path(FreedSTS(j)); //finds path if it exists
                     if (map.pacmen[j].path == null && index == -1)      // algorithm for pacman stopped, not existing path
                     {
                         index = j;

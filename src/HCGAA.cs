@@ -42,8 +42,7 @@ namespace Bakalarska_prace___Pac_man
                 {
                     currentPacmanNumber = map.pacmen[i].number;
                     rRAs[map.pacmen[i].number] = new RRAs(map, map.ghosts[map.pacmen[i].number].position, map.pacmen[i].position);
-                    GeneralizedAdaptiveSpaceTimeAStar aStar = (GeneralizedAdaptiveSpaceTimeAStar)map.pacmen[i].aStar;
-                    map.pacmen[i].path = aStar.Path(FreedSTS(i));
+                    map.pacmen[i].path = map.pacmen[i].aStar.Path(FreedSTS(i));
                     
                     //není možné najít cestu pro Pacmana - totéž co u PP algoritmů při chybějící cestě
                     if (map.pacmen[i].path == null && index == -1)

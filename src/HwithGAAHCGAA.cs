@@ -46,8 +46,7 @@ namespace Bakalarska_prace___Pac_man
                     {
                         rRGAAs[map.pacmen[i].number].BasicSearchAfterPacManMove();
                     }
-                    GeneralizedAdaptiveSpaceTimeAStar aStar = (GeneralizedAdaptiveSpaceTimeAStar)map.pacmen[i].aStar;
-                    map.pacmen[i].path = aStar.Path(FreedSTS(i));
+                    map.pacmen[i].path = map.pacmen[i].aStar.Path(FreedSTS(i));
                     
                     //není možné najít cestu pro Pacmana - totéž co u PP algoritmů při chybějící cestě
                     if (map.pacmen[i].path == null && index == -1)
