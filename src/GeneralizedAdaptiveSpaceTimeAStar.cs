@@ -78,10 +78,10 @@ namespace Bakalarska_prace___Pac_man
                         costGrid[time + 1][neighbors[j].Y][neighbors[j].X] = new_cost;     // update actual cost function
                         SpaceTimeState stateWithNewHeuristic = new SpaceTimeState(time + 1, neighbors[j]);
                         if (openList.Contains(stateWithNewHeuristic))          //insertion into PQ...or update priority (must be decreased)
-                            openList.UpdatePriority(stateWithNewHeuristic, (float)(new_cost + heuristics[time + 1][(neighbors[j].Y)][(neighbors[j].X)]));
+                            openList.UpdatePriority(stateWithNewHeuristic, new_cost + heuristics[time + 1][(neighbors[j].Y)][(neighbors[j].X)]);
                         else
                         {
-                            openList.Enqueue(stateWithNewHeuristic, (float)(new_cost + heuristics[time + 1][(neighbors[j].Y)][(neighbors[j].X)]));
+                            openList.Enqueue(stateWithNewHeuristic, new_cost + heuristics[time + 1][(neighbors[j].Y)][(neighbors[j].X)]);
                             map.generated++;
                         }
                     }
