@@ -308,8 +308,7 @@ namespace Bakalarska_prace___Pac_man
 
         public int HeuristicManhattan(Point p1, Point p2)
         {
-            int result = Math.Abs(p1.X - p2.X) + Math.Abs(p1.Y - p2.Y);
-            return result;
+            return Math.Abs(p1.X - p2.X) + Math.Abs(p1.Y - p2.Y);
         }
 
         public int HeuristicManhattanForToroidMap(Point p1, Point p2)
@@ -473,16 +472,14 @@ namespace Bakalarska_prace___Pac_man
 
             //Drawing coordinates around map
             string str;
-            for (int i = 0; i < mapSize.Y; i++)
+            for (int y = 0; y < mapSize.Y; y++)
             {
-                var y = i;
                 str = y.ToString();
                 spriteBatch.DrawString(GlobContent.arialBold, str, CoordinatesToPixels(new Point(mapSize.X, y)), Color.Black, 0, new Vector2(GlobContent.arialBold.MeasureString(str).X / 2.0f, GlobContent.arialBold.MeasureString(str).Y / 2.0f), scale, SpriteEffects.None, 0f);
             }
 
-            for (int i = 0; i < mapSize.X; i++)
+            for (int x = 0; x < mapSize.X; x++)
             {
-                var x = i;
                 str = x.ToString();
                 spriteBatch.DrawString(GlobContent.arialBold, str, CoordinatesToPixels(new Point(x, mapSize.Y)), Color.Black, 0, new Vector2(GlobContent.arialBold.MeasureString(str).X / 2.0f, GlobContent.arialBold.MeasureString(str).Y / 2.0f), scale, SpriteEffects.None, 0f);
             }
@@ -535,21 +532,18 @@ namespace Bakalarska_prace___Pac_man
         //Writing all stats
         string AllStats()
         {
-            string string1 = "Algorithm: " + algorithmName.ToString() + "\nSeed: " + GameCore.randomSeed.ToString() + "\nTurn: " + turn.ToString() + "\nCumulative survival of ghosts: " + ghostLifeLength.ToString() + "\nFully expanded: " + expanded.ToString() + "\nGenerated: " + generated.ToString() + "\n\n\nPerformed measurements: " + GameCore.measurementsCount.ToString() + "\nRepeat Same Measurement: " + GameCore.repeatSameMeasurement.ToString() + "\n\n" + StatsSum() + "\n" + StatsAvg() + "\n\n\n";
-            return string1;
+            return "Algorithm: " + algorithmName.ToString() + "\nSeed: " + GameCore.randomSeed.ToString() + "\nTurn: " + turn.ToString() + "\nCumulative survival of ghosts: " + ghostLifeLength.ToString() + "\nFully expanded: " + expanded.ToString() + "\nGenerated: " + generated.ToString() + "\n\n\nPerformed measurements: " + GameCore.measurementsCount.ToString() + "\nRepeat Same Measurement: " + GameCore.repeatSameMeasurement.ToString() + "\n\n" + StatsSum() + "\n" + StatsAvg() + "\n\n\n";
         }
 
         //Writing all stats to file
         public string StatsToFile()
         {
-            string string1 = "Algorithm: " + algorithmName.ToString() + "\n\n" + StatsSum() + "\n" + StatsAvg() + "\n\n";
-            return string1;
+            return "Algorithm: " + algorithmName.ToString() + "\n\n" + StatsSum() + "\n" + StatsAvg() + "\n\n";
         }
 
         public string StatsHeaderToFile()
         {
-            string string1 = "Performed measurements: " + GameCore.measurementsCount.ToString() + "\nRepeat Same Measurement: " + GameCore.repeatSameMeasurement.ToString() + "\n\n";
-            return string1;
+            return "Performed measurements: " + GameCore.measurementsCount.ToString() + "\nRepeat Same Measurement: " + GameCore.repeatSameMeasurement.ToString() + "\n\n";
         }
 
         string StatsSum()
