@@ -777,7 +777,7 @@ namespace Bakalarska_prace___Pac_man
             if ((elCount % 2) == 0)
             {
                 double firstMiddle = list[medianPosition - 1];
-                double lastMiddle = list[medianPosition - 1 + 1];
+                double lastMiddle = list[medianPosition];
                 median = (firstMiddle + lastMiddle) / 2.0;
             }
             /*
@@ -807,7 +807,7 @@ namespace Bakalarska_prace___Pac_man
             map.Draw(spriteBatch);
 
 
-            spriteBatch.DrawString(GlobContent.arialBold, errorLogString, new Vector2((float)20, (float)20), Color.Black);
+            spriteBatch.DrawString(GlobContent.arialBold, errorLogString, new Vector2(20, 20), Color.Black);
 
             spriteBatch.End();
 
