@@ -88,7 +88,7 @@ namespace Bakalarska_prace___Pac_man
         }
 
         /// <summary>
-        /// Uvolneni dulezitych STS z path v predchozi iteraci hledani (alg HCGAA (v ukolu MVP2 prace))  
+        /// Uvolneni dulezitych STS z path v predchozi iteraci hledani (alg HCGAA)
         /// </summary>
         private List<SpaceTimeState> FreedSTS(int pacmanIndex)
         {
