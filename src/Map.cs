@@ -69,16 +69,16 @@ namespace Bakalarska_prace___Pac_man
                         else if (line[0] == 's' && numberOfPacmen == -1) //Pacman
                         {
                             string[] words = line.Split(spaceChar);
-                            int a = Convert.ToInt32(words[1].TrimEnd(','));
-                            int b = Convert.ToInt32(words[2]);
-                            pacmen.Add(new Pacman(new Point(a, b), pacmen.Count));
+                            int x = Convert.ToInt32(words[1].TrimEnd(','));
+                            int y = Convert.ToInt32(words[2]);
+                            pacmen.Add(new Pacman(new Point(x, y), pacmen.Count));
                         }
                         else if (line[0] == 'e' && numberOfPacmen == -1) //Ghost
                         {
                             string[] words = line.Split(spaceChar);
-                            int a = Convert.ToInt32(words[1].TrimEnd(','));
-                            int b = Convert.ToInt32(words[2]);
-                            ghosts.Add(new Ghost(new Point(a, b), new Point(a, b), ghosts.Count));
+                            int x = Convert.ToInt32(words[1].TrimEnd(','));
+                            int y = Convert.ToInt32(words[2]);
+                            ghosts.Add(new Ghost(new Point(x, y), new Point(x, y), ghosts.Count));
                         }
                         else if (line[0] == 'X' || line[0] == ' ') //Map
                         {
